@@ -176,7 +176,7 @@ public class MessageManager : MonoBehaviour {
 
             // Stages advance title, first part, second part, finale; a stage with empty text is
             // only skipped at the close check.
-            if (message.KMSMessageState == KMSMessage.State.SHOWING_TITLE) {
+            if (message.KMSMessageState == KMSMessage.State.SHOWING_COVER) {
 
                 message.KMSMessageState = KMSMessage.State.SHOWING_FIRST_PART;
                 Text.text = message.Description;

@@ -37,7 +37,7 @@ public class NPC : MonoBehaviour {
 
     public NPCName CharacterName;
 
-    public PRIDALIN.FinNum Smartness;
+    public TT.FinNum Smartness;
 
     private float lastLookedAround;
     private float lastHadThought;
@@ -45,7 +45,7 @@ public class NPC : MonoBehaviour {
     public bool isAnimating = true;
     private Sequence mySequence;
 
-    public PRIDALIN.FinNum PendingCrimes;
+    public TT.FinNum PendingCrimes;
 
     private PlotManager LifePlan;
 
@@ -81,7 +81,7 @@ public class NPC : MonoBehaviour {
 
     }
 
-    public void Setup(NPCName CharacterName, PlotManager LifePlan, PRIDALIN.FinNum Smartness, RectPoint initialPosition) {
+    public void Setup(NPCName CharacterName, PlotManager LifePlan, TT.FinNum Smartness, RectPoint initialPosition) {
 
         gameObject.name = CharacterName.ToString();
         this.CharacterName = CharacterName;

@@ -11,7 +11,7 @@ public class Problem
     /// Every value here needs its own case in GenerateProblem. A value without one reaches the
     /// default branch, which throws.
     /// </summary>
-    public enum ProblemType { HUNGRY, BULLIED_GENERIC, BULLIED_NEGLECT, BEATEN_AT_HOME, NOSTUDY_AT_HOME, SEXUALLY_MOLESTED_AT_HOME
+    public enum ProblemType { NONE, HUNGRY, BULLIED_GENERIC, BULLIED_NEGLECT, BEATEN_AT_HOME, NOSTUDY_AT_HOME, SEXUALLY_MOLESTED_AT_HOME
         , PROHIBITED_FRIENDS, GUY_FROM_SOCIAL,  FAMILY_BREAK_UP_AND_ABUSE, HOME_OF_UNKOWN_GUY
         , SPORT_WITH_FRIENDS, SOCIAL_AS_POSITIVE, SCHOOL_AS_SUPPORT}
     /// <summary>

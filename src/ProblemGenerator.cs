@@ -103,9 +103,9 @@ public class ProblemGenerator : MonoBehaviour
 		if (CurrentProblem == null && Time.time - LastTimeGeneratedProblem > TownSceneManager.I.NewProblemCheckTime)
 		{
 			var types = Enum.GetValues(typeof(Problem.ProblemType));
-			// The draw covers every enum value. If the type was already used, nothing is generated
-			// and the timestamp is not reset, so the draw repeats on the next frame.
-			var type = (Problem.ProblemType) types.GetValue(UnityEngine.Random.Range(0, types.Length));
+			// The draw covers every enum value but NONE, the first. If the type was already used,
+			// nothing is generated and the timestamp is not reset, so the draw repeats on the next frame.
+			var type = (Problem.ProblemType) types.GetValue(UnityEngine.Random.Range(1, types.Length));
 			// The first problem of the session is always SpecialProblemForCharacter, whatever was
 			// drawn.
 			if (!PlayedSpecialProblemForCharacter)

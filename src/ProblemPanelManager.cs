@@ -108,7 +108,7 @@ public class ProblemPanelManager : MonoBehaviour
 			NoProblem.gameObject.SetActive(false);
 			// A NEW problem shows only the intro panel; the panels that follow are revealed by the
 			// Click handlers.
-			if (ProblemGenerator.I.CurrentProblem.State == Problem.ProblemState.NEW)
+			if (ProblemGenerator.I.CurrentProblem.State == Problem.ProblemState.BEING_INTRODUCED)
 			{
 				ProblemExplanationPanel.alpha = 0f;
 				ProblemExplanationPanel.gameObject.SetActive(false);
