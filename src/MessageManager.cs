@@ -94,8 +94,10 @@ public class MessageManager : MonoBehaviour {
             // first close click.
             if (message.KMSMessageType == KMSMessage.Type.GENERIC)
                 Text.text = message.Description;
-            else
+            else {
                 Text.text = message.Cover;
+                message.KMSMessageState = KMSMessage.State.SHOWING_COVER;
+            }
 
             if (message.MesssageObject != null)
                 MessageObject.sprite = message.MesssageObject;

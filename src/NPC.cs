@@ -215,7 +215,7 @@ public class NPC : MonoBehaviour {
         if(setupped && 
             currentNodeState == PlotManager.NodeState.STATE_EXECUTING && 
             !transfering && 
-            position!=Target){
+            moving){
 
 			transfering=true;
 
@@ -243,6 +243,7 @@ public class NPC : MonoBehaviour {
             // next thought.
             mySequence.OnComplete(() => {
                 transfering = false;
+                moving = false;
                 LifePlan.Complete(new ExecutionResult(true));
             });
 
@@ -250,7 +251,8 @@ public class NPC : MonoBehaviour {
 	}
 
     /// <summary>
-    /// Turns a READY node into EXECUTING. MOVE_TO only sets Target, and Update then walks there;
+    /// Turns a READY node into EXECUTING. MOVE_TO sets Target, and Update then walks there, even
+    /// from where it already stands, a one-cell walk that completes the node;
     /// DO_GENERIC_ACTION starts a timed coroutine. Any other node type is marked EXECUTING with no
     /// work started.
     /// </summary>
@@ -269,6 +271,7 @@ public class NPC : MonoBehaviour {
                         // it is unboxed to int before the cast.
                         var location = (TownMap.Location) ((int) action.Parameters[0]);
                         Target = TownMap.GetLocation(location);
+                        moving = true;
                     }
                     else if (action.Action == NPCPlots.KMSActions.DO_GENERIC_ACTION.ToString()) {
                         var speech = (string) action.Parameters[0];
