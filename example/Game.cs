@@ -89,7 +89,7 @@ public static class Game {
         Engine.Frame();
     }
 
-    /// <summary>Each visible text and sprite, by its path; an inactive object, a CanvasGroup at alpha 0 or a panel off the screen hides what it holds.</summary>
+    /// <summary>The camera, and each visible text and sprite, by its path; an inactive object, a CanvasGroup at alpha 0 or a panel off the screen hides what it holds.</summary>
     static void Screen() {
         foreach (var root in SceneManager.GetActiveScene().GetRootGameObjects()) Show(root.transform, root.name);
     }
@@ -98,6 +98,7 @@ public static class Game {
         var go = t.gameObject;
         if (!go.activeSelf || go.GetComponent<CanvasGroup>() is CanvasGroup g && g.alpha <= 0f) return;
         if (t is RectTransform r && r.sizeDelta.x > 0 && OffScreen(r)) return;
+        foreach (var camera in go.GetComponents<UnityEngine.Camera>()) Engine.Out.WriteLine(path + ": camera at " + Place(t.position) + ", size " + camera.orthographicSize);
         foreach (var text in go.GetComponents<TMP_Text>()) if (!string.IsNullOrEmpty(text.text)) Engine.Out.WriteLine(path + ": " + text.text.Replace("\n", " / "));
         foreach (var image in go.GetComponents<Image>()) if (image.sprite != null) Engine.Out.WriteLine(path + ": [" + image.sprite.name + "]");
         foreach (var sprite in go.GetComponents<SpriteRenderer>()) if (sprite.sprite != null) Engine.Out.WriteLine(path + ": [" + sprite.sprite.name + "] at " + Place(t.position));

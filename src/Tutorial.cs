@@ -137,8 +137,8 @@ public class Tutorial : MonoBehaviour {
 	public void CloseTutorial() {
 		DeAudioManager.Play( TownSceneManager.I.MessageExit );
 		CurrentOpen.DOFade( 0f, .5f ).OnComplete( () => {
+			// Only the step hides: the tutorial stays active so that its Update can nudge towards the hints.
 			CurrentOpen.gameObject.SetActive( false );
-			this.gameObject.SetActive( false );
 			// Backdates the last-generated time so the next problem is due about 5 s after
 			// closing.
 			ProblemGenerator.I.LastTimeGeneratedProblem = Time.time - TownSceneManager.I.NewProblemCheckTime + 5f; // wait for 5 seconds to new problems
