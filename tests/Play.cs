@@ -38,11 +38,30 @@ public class Play {
         return text;
     }
 
-    /// <summary>The lines of the screen command.</summary>
+    /// <summary>The lines of the screen command, which Printed leaves out.</summary>
     public string[] Screen() {
-        Printed();
+        var buffer = output.GetStringBuilder();
+        int start = buffer.Length;
         Do("screen");
-        return Printed().Split('\n').Select(l => l.TrimEnd('\r')).Where(l => l.Length > 0).ToArray();
+        var screen = buffer.ToString(start, buffer.Length - start);
+        buffer.Length = start;
+        return screen.Split('\n').Select(l => l.TrimEnd('\r')).Where(l => l.Length > 0).ToArray();
+    }
+
+    /// <summary>Lets game time pass, a second at a time, until the path shows.</summary>
+    public Play WaitFor(string path, int seconds = 30) {
+        for (int i = 0; i < seconds && Shown(path) == null; i++) Do("wait 1");
+        return this;
+    }
+
+    /// <summary>The texts of a message's stages, clicking on after each as a player reads it.</summary>
+    public string[] Read(int stages) {
+        var texts = new string[stages];
+        for (int i = 0; i < stages; i++) {
+            texts[i] = Shown("Canvas/MessagePanel/Text");
+            Do("click MessageManager.CloseIt", "wait 1");
+        }
+        return texts;
     }
 
     /// <summary>The screen's line at this path, or null where it shows nothing.</summary>
