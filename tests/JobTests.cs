@@ -279,8 +279,10 @@ public class JobTests {
         Assert.Null(play.Shown("Canvas/WorldInfo/CharacterInfoPanel/CharacterLeftButton"));
         play.Do("click WorldInfoManager.RightCharacterClick", "wait 1");
         Assert.Equal(origin, list.position);
+        var towns = WorldInfoManager.I.TownInfoList.position;
         play.Do("click WorldInfoManager.OpenCloseTown", "wait 2", "click WorldInfoManager.RightTownClick", "wait 1");
         Assert.Equal("[TownInfoList]", play.Shown("Canvas/WorldInfo/TownInfoPanel/TownInfoList"));
+        Assert.Equal(towns.x - 600, WorldInfoManager.I.TownInfoList.position.x);
         Assert.Null(play.Shown("Canvas/WorldInfo/TownInfoPanel/TownInfoRightButton"));
         play.Do("click WorldInfoManager.LearnMoreClick", "click WorldInfoManager.SendFeedbackClick", "click WorldInfoManager.OpenClose", "wait 2.1");
         Assert.Null(play.Shown("Canvas/WorldInfo/WorldInfoBackground"));
@@ -339,6 +341,6 @@ public class JobTests {
         Assert.InRange(cone.Count, 9, 17);
         Assert.All(cone, p => Assert.True(p.X <= 4 && p.Y <= 4));
         Assert.Equal(5f, grid.EuclideanDistance(new RectPoint(0, 0), new RectPoint(3, 4)), 3);
-        Assert.Equal(TownMap.GetLocation(TownMap.Location.PUB), grid.GetClosestWalkablePointRec(new RectPoint(15, 10), 1));
+        Assert.Equal(new RectPoint(6, 2), grid.GetClosestWalkablePointRec(new RectPoint(6, 5), 1));
     }
 }
