@@ -11,9 +11,9 @@ namespace DG.Tweening {
 
     public delegate void TweenCallback();
 
-    public enum Ease { Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, OutBack, OutBounce }
+    public enum Ease { Linear, InOutSine, OutQuad, InOutQuad, OutBack, OutBounce }
 
-    public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
+    public enum RotateMode { Fast, LocalAxisAdd }
 
     public abstract class Tween {
         internal object id;
@@ -166,7 +166,7 @@ namespace DG.Tweening {
         public static Tweener DORotate(this Transform t, Vector3 end, float duration, RotateMode mode = RotateMode.Fast) =>
             DOTween.To(t, duration, () => {
                 var s = t.eulerAngles;
-                var e = mode == RotateMode.LocalAxisAdd || mode == RotateMode.WorldAxisAdd ? s + end : end;
+                var e = mode == RotateMode.LocalAxisAdd ? s + end : end;
                 return p => t.eulerAngles = L(s, e, p);
             });
 
@@ -207,10 +207,7 @@ namespace DG.Tweening {
             if (t >= 1f) return 1f;
             switch (ease) {
                 case Ease.Linear: return t;
-                case Ease.InSine: return 1f - Mathf.Cos(t * Mathf.PI / 2f);
-                case Ease.OutSine: return Mathf.Sin(t * Mathf.PI / 2f);
                 case Ease.InOutSine: return -(Mathf.Cos(Mathf.PI * t) - 1f) / 2f;
-                case Ease.InQuad: return t * t;
                 case Ease.InOutQuad: return t < 0.5f ? 2f * t * t : 1f - (2f - 2f * t) * (2f - 2f * t) / 2f;
                 case Ease.OutBack: return 1f + 2.70158f * (t - 1f) * (t - 1f) * (t - 1f) + 1.70158f * (t - 1f) * (t - 1f);
                 case Ease.OutBounce:

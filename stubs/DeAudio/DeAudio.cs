@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace DG.DeAudio {
 
-    public enum DeAudioGroupId { INTERNAL_Global, Generic_A, Generic_B }
+    public enum DeAudioGroupId { Generic_A }
 
     [Serializable]
     public class DeAudioClipData {

@@ -39,14 +39,13 @@ namespace UnityEngine {
 
     public class Canvas : Behaviour { }
 
-    /// <summary>Holds integer parameters; playback mode freezes the animation, which nothing here draws.</summary>
+    /// <summary>Holds integer parameters; nothing here is animated, so playback mode changes nothing.</summary>
     public class Animator : Behaviour {
         readonly Dictionary<string, int> integers = new Dictionary<string, int>();
-        public bool inPlayback { get; private set; }
         public void SetInteger(string name, int value) => integers[name] = value;
         public int GetInteger(string name) => integers.TryGetValue(name, out var v) ? v : 0;
-        public void StartPlayback() => inPlayback = true;
-        public void StopPlayback() => inPlayback = false;
+        public void StartPlayback() { }
+        public void StopPlayback() { }
     }
 
     [AttributeUsage(AttributeTargets.Field)]

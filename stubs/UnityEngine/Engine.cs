@@ -26,7 +26,6 @@ namespace UnityEngine {
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly Dictionary<(Type, string), MethodInfo> callbacks = new Dictionary<(Type, string), MethodInfo>();
         static string sceneToLoad;
-        internal static string sceneName;
 
         public static void Print(string kind, string text) => Out.WriteLine(kind + ": " + text);
 
@@ -98,7 +97,6 @@ namespace UnityEngine {
             foreach (var go in roots.ToList()) Remove(go);
             DG.Tweening.DOTween.KillAll();
             coroutines.Clear();
-            sceneName = name;
             Print("scene", name);
             building = true;
             try { scenes[name](); } finally { building = false; }
@@ -289,7 +287,6 @@ namespace UnityEngine {
 namespace UnityEngine.SceneManagement {
 
     public struct Scene {
-        public string name => Engine.sceneName;
         public GameObject[] GetRootGameObjects() => Engine.roots.ToArray();
     }
 

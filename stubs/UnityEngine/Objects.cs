@@ -22,7 +22,6 @@ namespace UnityEngine {
         public static implicit operator bool(Object o) => !IsNull(o);
         public override bool Equals(object o) => ReferenceEquals(this, o);
         public override int GetHashCode() => RuntimeHelpers.GetHashCode(this);
-        public override string ToString() => name;
 
         /// <summary>Clones a prefab or scene object, children and components, into the scene.</summary>
         public static T Instantiate<T>(T original) where T : Object => Engine.Clone(original);
@@ -81,8 +80,6 @@ namespace UnityEngine {
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
         public T[] GetComponents<T>() => components.OfType<T>().ToArray();
-        public T GetComponentInChildren<T>() => transform.GetComponentInChildren<T>();
-        public T[] GetComponentsInChildren<T>() => transform.GetComponentsInChildren<T>();
     }
 
     public class Component : Object {
@@ -105,9 +102,7 @@ namespace UnityEngine {
         }
     }
 
-    public class Behaviour : Component {
-        public bool enabled = true;
-    }
+    public class Behaviour : Component { }
 
     public class MonoBehaviour : Behaviour {
         internal bool awoken, started;
@@ -121,7 +116,7 @@ namespace UnityEngine {
         }
     }
 
-    public class Transform : Component, IEnumerable {
+    public class Transform : Component {
         internal Transform parentTransform;
         internal List<Transform> children = new List<Transform>();
 
@@ -140,7 +135,6 @@ namespace UnityEngine {
         public Transform parent { get => parentTransform; set => SetParent(value); }
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
-        public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
         public void SetParent(Transform newParent, bool worldPositionStays = true) {
             var go = gameObject;
