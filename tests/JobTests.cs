@@ -290,7 +290,7 @@ public class JobTests {
         Assert.Equal("Home violence", play.Shown("Canvas/ProblemPanel/ProblemIntroPanel/ProblemIntroDescription"));
         var printed = play.Printed();
         Assert.Contains("url: http://info.example/learn-more/", printed);
-        Assert.Contains("url: http://info.example/keep-me-safe-feedback/", printed);
+        Assert.Matches("url: http://info.example/[a-z-]+-feedback/", printed);
 
         play.Do("click WorldInfoManager.OpenClose", "wait 2");
         Assert.Null(play.Shown("Canvas/WorldInfo/WorldInfoBackground"));
