@@ -50,7 +50,7 @@ namespace UnityEngine {
 
         public static IEnumerable<GameObject> SceneObjects() => Walk(roots.ToList(), false);
 
-        static List<GameObject> Tree(GameObject go) => Walk(new[] { go }, false);
+        internal static List<GameObject> Tree(GameObject go) => Walk(new[] { go }, false);
 
         // The object and those below it whose activity follows its own.
         static List<GameObject> ActiveTree(GameObject go) {
@@ -100,9 +100,13 @@ namespace UnityEngine {
             Print("scene", name);
             building = true;
             try { scenes[name](); } finally { building = false; }
-            foreach (var go in SceneObjects().ToList()) {
-                if (go.activeInHierarchy) foreach (var b in Behaviours(go)) if (!b.awoken && go.activeInHierarchy) Awaken(b);
-            }
+            AwakenActive(SceneObjects().ToList());
+        }
+
+        // Awake and OnEnable for the behaviours of these objects that are active and not yet awake;
+        // an Awake that hides an object keeps it from waking.
+        static void AwakenActive(List<GameObject> objects) {
+            foreach (var go in objects) foreach (var b in Behaviours(go)) if (!b.awoken && go.activeInHierarchy) Awaken(b);
         }
 
         internal static void Awaken(MonoBehaviour b) {
@@ -128,7 +132,7 @@ namespace UnityEngine {
             copy.name = source.name + "(Clone)";
             foreach (var c in map.Values.OfType<Component>()) Remap(c, map);
             roots.Add(copy);
-            if (!building && copy.activeInHierarchy) foreach (var go in Tree(copy).Where(g => g.activeInHierarchy)) foreach (var b in Behaviours(go)) if (!b.awoken) Awaken(b);
+            if (!building) AwakenActive(Tree(copy));
             return (T)map[original];
         }
 

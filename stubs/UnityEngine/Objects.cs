@@ -5,7 +5,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 
 namespace UnityEngine {
@@ -91,9 +90,7 @@ namespace UnityEngine {
         public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
 
         /// <summary>Components of the active objects below this one, itself included, depth first.</summary>
-        public T[] GetComponentsInChildren<T>() => Descend(transform).Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToArray();
-
-        static IEnumerable<GameObject> Descend(Transform t) => new[] { t.gameObject }.Concat(t.children.SelectMany(Descend));
+        public T[] GetComponentsInChildren<T>() => Engine.Tree(gameObject).Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToArray();
 
         internal virtual Component CopyFor(GameObject go) {
             var c = (Component)MemberwiseClone();
