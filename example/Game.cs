@@ -61,24 +61,27 @@ public static class Game {
     static object Argument(Type type, string text) =>
         type == typeof(string) ? text : Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 
-    static WorldGridManager Grid => UnityEngine.Object.FindObjectsOfType<WorldGridManager>().FirstOrDefault() ?? throw new InvalidOperationException("no town grid in this scene");
+    /// <summary>The scene's town grid, or null where there is no town.</summary>
+    static WorldGridManager FindGrid() => UnityEngine.Object.FindObjectsOfType<WorldGridManager>().FirstOrDefault();
+
+    static WorldGridManager Grid => FindGrid() ?? throw new InvalidOperationException("no town grid in this scene");
 
     /// <summary>The screen position of a town cell's centre, through the camera.</summary>
-    static Vector3 ScreenPoint(RectPoint cell) {
-        var grid = Grid;
-        return UnityEngine.Camera.main.WorldToScreenPoint(grid.transform.position + grid.Map[cell]);
-    }
+    static Vector3 ScreenPoint(WorldGridManager grid, RectPoint cell) =>
+        UnityEngine.Camera.main.WorldToScreenPoint(grid.transform.position + grid.Map[cell]);
 
     /// <summary>A touch on the player's cell reaches the player; elsewhere it reaches the grid.</summary>
     static void Tap(RectPoint cell) {
-        Input.mousePosition = ScreenPoint(cell);
+        var grid = Grid;
+        Input.mousePosition = ScreenPoint(grid, cell);
         var player = UnityEngine.Object.FindObjectsOfType<PlayerController>().FirstOrDefault();
-        if (player != null && Grid.Map[player.transform.position - Grid.transform.position] == cell) player.OnMouseDown();
-        else Grid.OnMouseUp();
+        if (player != null && grid.Map[player.transform.position - grid.transform.position] == cell) player.OnMouseDown();
+        else grid.OnMouseUp();
     }
 
     static void Drag(RectPoint from, RectPoint to) {
-        Vector2 start = ScreenPoint(from), end = ScreenPoint(to);
+        var grid = Grid;
+        Vector2 start = ScreenPoint(grid, from), end = ScreenPoint(grid, to);
         IT_Gesture.DraggingStart(new DragInfo(start));
         Engine.Frame();
         for (int i = 1; i <= 6; i++) {
@@ -91,28 +94,28 @@ public static class Game {
 
     /// <summary>The camera, and each visible text and sprite, by its path; an inactive object, a CanvasGroup at alpha 0 or a panel off the screen hides what it holds.</summary>
     static void Screen() {
-        foreach (var root in SceneManager.GetActiveScene().GetRootGameObjects()) Show(root.transform, root.name);
+        var grid = FindGrid();
+        foreach (var root in SceneManager.GetActiveScene().GetRootGameObjects()) Show(root.transform, root.name, grid);
     }
 
-    static void Show(Transform t, string path) {
+    static void Show(Transform t, string path, WorldGridManager grid) {
         var go = t.gameObject;
         if (!go.activeSelf || go.GetComponent<CanvasGroup>() is CanvasGroup g && g.alpha <= 0f) return;
         if (t is RectTransform r && r.sizeDelta.x > 0 && OffScreen(r)) return;
-        foreach (var camera in go.GetComponents<UnityEngine.Camera>()) Engine.Out.WriteLine(path + ": camera at " + Place(t.position) + ", size " + camera.orthographicSize);
+        foreach (var camera in go.GetComponents<UnityEngine.Camera>()) Engine.Out.WriteLine(path + ": camera at " + Place(grid, t.position) + ", size " + camera.orthographicSize);
         foreach (var text in go.GetComponents<TMP_Text>()) if (!string.IsNullOrEmpty(text.text)) Engine.Out.WriteLine(path + ": " + text.text.Replace("\n", " / "));
         foreach (var image in go.GetComponents<Image>()) if (image.sprite != null) Engine.Out.WriteLine(path + ": [" + image.sprite.name + "]");
-        foreach (var sprite in go.GetComponents<SpriteRenderer>()) if (sprite.sprite != null) Engine.Out.WriteLine(path + ": [" + sprite.sprite.name + "] at " + Place(t.position));
-        for (int i = 0; i < t.childCount; i++) Show(t.GetChild(i), path + "/" + t.GetChild(i).name);
+        foreach (var sprite in go.GetComponents<SpriteRenderer>()) if (sprite.sprite != null) Engine.Out.WriteLine(path + ": [" + sprite.sprite.name + "] at " + Place(grid, t.position));
+        for (int i = 0; i < t.childCount; i++) Show(t.GetChild(i), path + "/" + t.GetChild(i).name, grid);
     }
 
     static bool OffScreen(RectTransform r) {
         var p = r.position;
-        return Math.Abs(p.x) - r.sizeDelta.x / 2f >= 960f || Math.Abs(p.y) - r.sizeDelta.y / 2f >= 540f;
+        return Math.Abs(p.x) - r.sizeDelta.x / 2f >= UnityEngine.Screen.width / 2f || Math.Abs(p.y) - r.sizeDelta.y / 2f >= UnityEngine.Screen.height / 2f;
     }
 
     /// <summary>A world position as the town cell under it, where there is a town.</summary>
-    static string Place(Vector3 position) {
-        var grid = UnityEngine.Object.FindObjectsOfType<WorldGridManager>().FirstOrDefault();
+    static string Place(WorldGridManager grid, Vector3 position) {
         if (grid == null || grid.Map == null) return position.ToString();
         var cell = grid.Map[position - grid.transform.position];
         return cell.X + " " + cell.Y;
