@@ -63,8 +63,7 @@ public class JobTests {
         play.Do("wait 1");
         Assert.Equal("Home violence", play.Shown("Canvas/ProblemPanel/ProblemIntroPanel/ProblemIntroDescription"));
 
-        play.Do("click ProblemPanelManager.ClickProblemIntro", "wait 1", "click ProblemPanelManager.ClickExplanation", "wait 3",
-            "click ProblemPanelManager.ClickHints", "wait 19");
+        play.ReadProblem().Do("wait 16");
         Assert.Null(play.Shown("Canvas/Tutorial/CheckHints/CheckHintsBackground"));
         play.Do("click MessageManager.CloseIt", "wait 1", "click MessageManager.CloseIt", "wait 1", "click MessageManager.CloseIt", "wait 1");
         Assert.Equal("[CheckHints]", play.Shown("Canvas/Tutorial/CheckHints/CheckHintsBackground"));
@@ -168,8 +167,7 @@ public class JobTests {
     public void TheStateOfMindShowsTheScoresAndClosesToTheTown() {
         var play = Play.InTown().Do("wait 5", "click StateOfMindPanelManager.OpenStateOfMind", "wait 1");
         Assert.Null(play.Shown("Canvas/StateOfMind/StateOfMindScore"));
-        play.Do("click ProblemPanelManager.ClickProblemIntro", "wait 1", "click ProblemPanelManager.ClickExplanation", "wait 3",
-            "click ProblemPanelManager.ClickHints", "wait 3", "click StateOfMindPanelManager.OpenStateOfMind", "wait 1");
+        play.ReadProblem().Do("click StateOfMindPanelManager.OpenStateOfMind", "wait 1");
         var screen = play.Screen();
         Assert.Contains("Canvas/StateOfMind/StateOfMindScore: " + GameSession.I.PercHappiness, screen);
         Assert.Equal(GameSession.I.Friends, screen.Count(l => l.StartsWith("Canvas/StateOfMind/SoMFriends/Star")));

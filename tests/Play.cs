@@ -23,7 +23,10 @@ public class Play {
         "click PlayStartManager.OpenBio " + character, "click PlayStartManager.PickPlayer", "wait 1", "click Tutorial.CloseTutorial", "wait 1");
 
     /// <summary>InTown, then reads the character's first problem through to its short form.</summary>
-    public static Play WithProblem(int character = 0) => InTown(character).Do("wait 5", "click ProblemPanelManager.ClickProblemIntro", "wait 1",
+    public static Play WithProblem(int character = 0) => InTown(character).Do("wait 5").ReadProblem();
+
+    /// <summary>Reads the problem on the panel, intro, explanation and hints, until the panel closes.</summary>
+    public Play ReadProblem() => Do("click ProblemPanelManager.ClickProblemIntro", "wait 1",
         "click ProblemPanelManager.ClickExplanation", "wait 3", "click ProblemPanelManager.ClickHints", "wait 3");
 
     public Play Do(params string[] commands) {

@@ -85,8 +85,7 @@ public class MatchingRules {
     static Play WithProblem(Problem.ProblemType type) {
         var play = new Play("click IntroManager.EnterTown", "wait 3", "click PlayStartManager.PickPlayer", "wait 1");
         ProblemGenerator.I.SpecialProblemForCharacter = type;
-        return play.Do("click Tutorial.CloseTutorial", "wait 6", "click ProblemPanelManager.ClickProblemIntro", "wait 1",
-            "click ProblemPanelManager.ClickExplanation", "wait 3", "click ProblemPanelManager.ClickHints", "wait 3");
+        return play.Do("click Tutorial.CloseTutorial", "wait 6").ReadProblem();
     }
 
     [Fact]
