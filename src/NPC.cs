@@ -126,7 +126,7 @@ public class NPC : MonoBehaviour {
         }
 
 
-        if (mySequence != null && !mySequence.IsComplete() && !mySequence.IsPlaying()) mySequence.Play();
+        if (CharacterState == NPCState.FOLLOWING_STORY && mySequence != null && !mySequence.IsComplete() && !mySequence.IsPlaying()) mySequence.Play();
         if (!isAnimating) {
             Anim.StopPlayback();
             isAnimating = true;

@@ -142,6 +142,7 @@ public class PlayStartManager : MonoBehaviour {
         
         PlayerBioText.text = GetBio(playerNumber);
 
+        PlayerBio.DOKill();
         PlayerBio.alpha = 0f;
         PlayerBio.gameObject.SetActive(true);
         PlayerBio.DOFade(1f, 1f);

@@ -623,26 +623,24 @@ public class Problem
     /// </summary>
     public string GetDescription()
     {
-        // The text comes from the generator's current problem, not from this instance, so the
-        // result does not depend on which problem the method is called on.
-        string description = ProblemGenerator.I.CurrentProblem.DescriptionGravity0;
+        string description = DescriptionGravity0;
         // Each higher level replaces the text only if that level's text passes the check. Example:
         // at gravity 3 with no level-3 text, the level-2 text is kept. At gravity 0, the level-0
         // text is always returned.
-        if ((int)ProblemGenerator.I.CurrentProblem.Gravity >= 1 
-            && TT.Ex(ProblemGenerator.I.CurrentProblem.DescriptionGravity1))
+        if ((int)Gravity >= 1 
+            && TT.Ex(DescriptionGravity1))
         {
-            description = ProblemGenerator.I.CurrentProblem.DescriptionGravity1;
+            description = DescriptionGravity1;
         }
-        if ((int)ProblemGenerator.I.CurrentProblem.Gravity >= 2 
-            && TT.Ex(ProblemGenerator.I.CurrentProblem.DescriptionGravity2))
+        if ((int)Gravity >= 2 
+            && TT.Ex(DescriptionGravity2))
         {
-            description = ProblemGenerator.I.CurrentProblem.DescriptionGravity2;
+            description = DescriptionGravity2;
         }
-        if ((int)ProblemGenerator.I.CurrentProblem.Gravity >= 3 
-            && TT.Ex(ProblemGenerator.I.CurrentProblem.DescriptionGravity3))
+        if ((int)Gravity >= 3 
+            && TT.Ex(DescriptionGravity3))
         {
-            description = ProblemGenerator.I.CurrentProblem.DescriptionGravity3;
+            description = DescriptionGravity3;
         }
         return description;
     }

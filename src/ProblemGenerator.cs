@@ -238,13 +238,15 @@ public class ProblemGenerator : MonoBehaviour
 				else if (CurrentProblem.Solution == Problem.SolutionType.SEQUENCE)
 				{
 					// rightStep is the first unsolved atom in list order. actuallySolvedStep is
-					// the last atom matching the action. Because && binds tighter than ||, the
-					// unsolved test applies only to place matches, so a character match counts
-					// even if that atom is solved.
+					// rightStep when the action matches it, else the last atom matching the
+					// action. Because && binds tighter than ||, the unsolved test applies only to
+					// place matches, so a character match counts even if that atom is solved.
 					ProblemAtom rightStep = null;
 					ProblemAtom actuallySolvedStep = null;
 					foreach (var a in CurrentProblem.PositiveSolutionAtoms)
 					{
+						if (actuallySolvedStep != null && actuallySolvedStep == rightStep)
+							break;
 						if (!a.Solved && rightStep == null)
 							rightStep = a;
 						if (!a.Solved && a.PlaceToVisit != TownMap.Location.NONE
@@ -265,7 +267,7 @@ public class ProblemGenerator : MonoBehaviour
 					if (actuallySolvedStep != null && rightStep != actuallySolvedStep)
 						// Problem! every time you try something you have to also take the initial step
 						SendMessageOnAtom(CurrentProblem.GetDescription(), solved, "Must do something else before ...", null, false, KMSMessage.Type.WRONG_STEP, CurrentProblem.LearnMoreAdditional);
-					else SolvedAStep(solved);
+					else SolvedAStep(actuallySolvedStep ?? solved);
 				}
 			}
 		}

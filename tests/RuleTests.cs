@@ -45,6 +45,8 @@ public class ProblemRules {
         Assert.Equal(problem.DescriptionGravity2, problem.GetDescription());
         problem.Gravity = TT.FinNum.Three;
         Assert.Equal(problem.DescriptionGravity2, problem.GetDescription());
+        var other = Problem.GenerateProblem(Problem.ProblemType.BEATEN_AT_HOME);
+        Assert.Equal(other.DescriptionGravity0, other.GetDescription());
     }
 
     [Fact]
@@ -95,6 +97,18 @@ public class MatchingRules {
         play.Do("tap 8 16", "wait 3");
         Assert.Equal("You found the right people to help you!!!", play.Read(4)[0]);
         Assert.Equal(Problem.ProblemState.SOLVED_POSITIVELY, ProblemGenerator.I.AllProblems[0].State);
+    }
+
+    [Fact]
+    public void AStepAtAnEarlierStepsPlaceIsSolvedInItsTurn() {
+        var play = WithProblem(Problem.ProblemType.SEXUALLY_MOLESTED_AT_HOME);
+        var problem = ProblemGenerator.I.CurrentProblem;
+        problem.PositiveSolutionAtoms = problem.PositiveSolutionAtoms.Append(new ProblemAtom(TownMap.Location.SOCIAL_CENTER, "Back to the centre.")).ToArray();
+        problem.NegativeSolutionAtoms = null;
+        Assert.Equal("Solved one step of the problem!!!", play.Do("tap 4 10", "wait 3").Read(3)[0]);
+        Assert.Equal("Solved one step of the problem!!!", play.Do("tap 8 10", "wait 3").Read(3)[0]);
+        play.Do("tap 4 10", "wait 3");
+        Assert.Equal("You found the right people to help you!!!", play.Read(4)[0]);
     }
 
     [Fact]

@@ -87,8 +87,10 @@ namespace DG.Tweening {
         public static Sequence Sequence() => Add(new Sequence());
 
         /// <summary>Stops the tweens with this id without completing them.</summary>
-        public static int Kill(object id) {
-            var found = active.Where(t => Equals(t.id, id)).ToList();
+        public static int Kill(object id) => Kill(t => Equals(t.id, id));
+
+        internal static int Kill(Func<Tween, bool> which) {
+            var found = active.Where(which).ToList();
             foreach (var t in found) { t.killed = true; active.Remove(t); }
             return found.Count;
         }
@@ -185,6 +187,9 @@ namespace DG.Tweening {
             }));
 
         static Tweener Linear(Tweener t) => t.SetEase(Ease.Linear);
+
+        /// <summary>Stops this object's tweens without completing them.</summary>
+        public static int DOKill(this Component target) => DOTween.Kill(t => t is Tweener w && ReferenceEquals(w.target, target));
 
         public static Tweener DOAnchorPosX(this RectTransform t, float end, float duration, bool snapping = false) =>
             DOTween.To(t, duration, () => { var s = t.anchoredPosition.x; return p => t.anchoredPosition = new Vector2(L(s, end, p), t.anchoredPosition.y); });
